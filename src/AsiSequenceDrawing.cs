@@ -51,9 +51,9 @@ public class AsiSequenceDrawing
 	    // at row 0.
 	    int row = (int)((mHeight/mNumGroups)*(group-1));
 	    int height = mHeight/mNumGroups;
-	    // Only a width strictly between 0 and 1 is widened, and an int cannot hold such a value,
-	    // so a zero-width reset stays zero pixels wide and gets no label.
-	    if(width<1 && width>0){
+	    // A reset narrower than a pixel is widened to one; a zero duration stays zero pixels wide
+	    // and gets no label.
+	    if(width<1 && duration>0){
 		    if(mGroupResetWidthWarning==false){
 			    Console.WriteLine("WARNING: Width of group reset accounts for less than one pixel.\n" +
 						    "         Defaulting group reset to exactly one pixel.");
@@ -95,9 +95,6 @@ public class AsiSequenceDrawing
 	    int width = (int)((mBitmap.Width/mFramePeriod)*(duration));
 	    int row = (int)((mHeight/mNumGroups)*(group-1));
 	    int height = mHeight/mNumGroups;
-	    // The rectangle is filled before the width check, so a sub-pixel load is drawn with zero
-	    // width; setting width to 1 afterwards has no effect on the fill.
-	    DrawRectangle(row,col,width,height,Color.FromArgb(255,Color.SeaGreen));
 	    if(width<1){
 		    if(mGroupLoadWidthWarning==false){
 			    Console.WriteLine("WARNING: Width of group load accounts for less than one pixel.\n" +
@@ -106,6 +103,7 @@ public class AsiSequenceDrawing
 		    }
 		    width=1;
 	    }
+	    DrawRectangle(row,col,width,height,Color.FromArgb(255,Color.SeaGreen));
 	    System.Drawing.Font font = new System.Drawing.Font("Arial", 7);
 	    mGraphics.DrawString(description , font,textBrush ,col, row);
     }
@@ -119,7 +117,6 @@ public class AsiSequenceDrawing
 		    int col = (int)((mBitmap.Width/mFramePeriod)*(start) + (i-1)*width);
 		    int row = (int)((mHeight/mNumGroups)*(i-1));
 		    int height = mHeight/mNumGroups;
-		    DrawRectangle(row,col,width,height,Color.FromArgb(255,Color.Lime));
 		    if(width<1){
 			    if(mGroupLoadWidthWarning==false){
 				    Console.WriteLine("WARNING: Width of group load accounts for less than one pixel.\n" +
@@ -128,6 +125,7 @@ public class AsiSequenceDrawing
 			    }
 			    width=1;
 		    }
+		    DrawRectangle(row,col,width,height,Color.FromArgb(255,Color.Lime));
 		    System.Drawing.Font font = new System.Drawing.Font("Arial", 7);
 		    mGraphics.DrawString(description , font,textBrush ,col, row);
 	    }
@@ -356,12 +354,11 @@ public class AsiSequenceDrawing
 				double amp = ((LampWaveformPoint)AuxPoints[i]).Amplitude;
 				double nextamp = ((LampWaveformPoint)AuxPoints[i+1]).Amplitude;
 				double duration = ((LampWaveformPoint)AuxPoints[i+1]).Time - ((LampWaveformPoint)AuxPoints[i]).Time;
-				int col = (int)((mBitmap.Width/mFramePeriod)*(time));
+				int col = (int)((mBitmap.Width/mFramePeriod)*(time-mOffset));
 				int width = (int)((mBitmap.Width/mFramePeriod)*(duration));
 				int height = mBitmap.Height;
 
-				// Amplitude 0 lands on the bottom edge and amplitude 2 on the top. Points are
-				// placed by absolute time without subtracting mOffset.
+				// Amplitude 0 lands on the bottom edge and amplitude 2 on the top.
 				DrawLine(col,(int)(mBitmap.Height-(mBitmap.Height/2.0)*(amp))
 					,col+width,(int)(mBitmap.Height-(mBitmap.Height/2.0)*(nextamp)));
 			}
@@ -474,9 +471,8 @@ public class AsiSequenceDrawing
 				g2 = (g2>255)?255:g2;
 				b2 = (b2>255)?255:b2;
 				int col = (int)((mBitmap.Width/mFramePeriod)*(time2-mOffset));
-				// The right edge is taken as mFramePeriod minus time2, which mixes a relative
-				// length with an absolute time, so the result is only exact when start is 0.
-				int width = (int)((mBitmap.Width/mFramePeriod)*(mFramePeriod-time2));
+				// The band runs to the window's end.
+				int width = (int)((mBitmap.Width/mFramePeriod)*(finish-time2));
 				int row = 0;
 				int height = mBitmap.Height;
 				DrawRectangle(row,col,width,height,Color.FromArgb(r2,g2,b2));
