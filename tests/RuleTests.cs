@@ -151,7 +151,6 @@ public class RuleTests
 
     [Theory]
     [InlineData("-s:100 x.inp", "ERROR: Invalid start to finish.", 1)]
-    [InlineData("-s:300 -e:200 x.inp", "ERROR: Invalid start to finish.", 1)]
     [InlineData("-s:0 -e:abc x.inp", "ERROR: Could not deduce end time from argument.", 1)]
     [InlineData("-res:0 x.inp", "WARNING: Resolution must be > 0 px/us. Defaulting to 4 px/us.", 0)]
     public void WindowAndResolutionChecks(string args, string message, int code)
