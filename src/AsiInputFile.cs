@@ -4,6 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.IO;
 using System.Drawing;
+using System.Globalization;
 
 /// <summary>
 /// Parses a timing input file once, in the constructor: includes are spliced in, comments stripped,
@@ -159,7 +160,7 @@ public class AsiInputFile
         }        
 
         // Lines starting with a dot are dropped, except ".!" lines, which are kept.
-        Regex commentTokenRegex = new Regex("^[ \\t]*\\.[^!].*$", RegexOptions.Multiline);
+        Regex commentTokenRegex = new Regex("^[ \\t]*\\.(?!!).*$", RegexOptions.Multiline);
 
         mAsiInputText = commentTokenRegex.Replace(mAsiInputText, "");
 
@@ -169,7 +170,7 @@ public class AsiInputFile
             
         mAsiInputText = commentTokenRegex.Replace(mAsiInputText, "");
 
-        commentTokenRegex = new Regex("^[ \\t]*//[^!].*$", RegexOptions.Multiline);
+        commentTokenRegex = new Regex("^[ \\t]*//(?!!).*$", RegexOptions.Multiline);
 
         mAsiInputText = commentTokenRegex.Replace(mAsiInputText, "");
     }    
@@ -201,7 +202,7 @@ public class AsiInputFile
             {
                 mParams.Add(
                     parameterName, 
-                    double.Parse(paramMatches[i].Groups["Value"].Value));
+                    double.Parse(paramMatches[i].Groups["Value"].Value, CultureInfo.InvariantCulture));
             }
             else
             {
@@ -227,8 +228,8 @@ public class AsiInputFile
 
         for (i = 0; i < lampDrawMatches.Count; i++)
         {
-            double time = double.Parse(lampDrawMatches[i].Groups["Time"].Value);
-            double intensity = double.Parse(lampDrawMatches[i].Groups["Intensity"].Value);
+            double time = double.Parse(lampDrawMatches[i].Groups["Time"].Value, CultureInfo.InvariantCulture);
+            double intensity = double.Parse(lampDrawMatches[i].Groups["Intensity"].Value, CultureInfo.InvariantCulture);
             
             lampPoints.Add(new LampWaveformPoint(time, intensity));
         }
@@ -347,7 +348,7 @@ public class AsiInputFile
             // that the bitmap dictionary lacks.
             mBitWeightDictionary[
                 m.Groups["Color"].Value+"-"+m.Groups["RelBit"].Value] = 
-                    double.Parse(m.Groups["Bitw"].Value);
+                    double.Parse(m.Groups["Bitw"].Value, CultureInfo.InvariantCulture);
         }
                 
         string strSequence =
@@ -375,7 +376,7 @@ public class AsiInputFile
             // one E, T or hang marker; otherwise it is skipped without a warning.
             if (afterMatches.Count == 1)
             {
-                beginTime = double.Parse(afterMatches[0].Groups["Time"].Value); 
+                beginTime = double.Parse(afterMatches[0].Groups["Time"].Value, CultureInfo.InvariantCulture); 
                               
                 double endTime = 0;
 
@@ -390,12 +391,12 @@ public class AsiInputFile
 
                     if (endType == "E")
                     {
-                        endTime = double.Parse(afterMatches[0].Groups["Time"].Value);
+                        endTime = double.Parse(afterMatches[0].Groups["Time"].Value, CultureInfo.InvariantCulture);
                     }
                     else if (endType == "T")
                     {
                         // T gives a duration, so B100 T50 yields an end time of 150.
-                        endTime = double.Parse(afterMatches[0].Groups["Time"].Value) + beginTime;
+                        endTime = double.Parse(afterMatches[0].Groups["Time"].Value, CultureInfo.InvariantCulture) + beginTime;
                     }
                     else if (endType == "hang")
                     {

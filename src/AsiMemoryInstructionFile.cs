@@ -1,6 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// Reads a memory instruction file of load and clear lines; Parse must be called after construction
@@ -79,7 +80,7 @@ public class AsiMemoryInstructionFile
 
             if (type == "clr")
             {
-                time = Double.Parse(loadMatch.Groups["Time"].Value);
+                time = Double.Parse(loadMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
                 if (time < 0)
                 {
@@ -94,7 +95,7 @@ public class AsiMemoryInstructionFile
             }
             else if (type == "ldb")
             {
-                time = Double.Parse(loadMatch.Groups["Time"].Value);
+                time = Double.Parse(loadMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
                 if (time < 0)
                 {
@@ -111,7 +112,7 @@ public class AsiMemoryInstructionFile
             }
             else if (type == "ld")
             {
-                time = Double.Parse(loadMatch.Groups["Time"].Value);
+                time = Double.Parse(loadMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
                 if (time < 0)
                 {
@@ -126,7 +127,7 @@ public class AsiMemoryInstructionFile
             }
             else if (type == "ldbc")
             {
-                time = Double.Parse(loadMatch.Groups["Time"].Value);
+                time = Double.Parse(loadMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
                 if (time < 0)
                 {
@@ -143,7 +144,7 @@ public class AsiMemoryInstructionFile
             }
             else if (type == "clrb")
             {
-                time = Double.Parse(loadMatch.Groups["Time"].Value);
+                time = Double.Parse(loadMatch.Groups["Time"].Value, CultureInfo.InvariantCulture);
 
                 if (time < 0)
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Text.RegularExpressions;
 public class AsiResetInstructionFile
 {
@@ -64,9 +65,7 @@ public class AsiResetInstructionFile
 			Instruction = AnInstruction.Groups["ResetType"].Value;
 			if (Instruction == "rst")
 			{
-				// double.Parse uses the current culture, so a file with "." decimals can fail to
-				// parse where "," is the decimal separator.
-				time = double.Parse(AnInstruction.Groups["Time"].Value);
+				time = double.Parse(AnInstruction.Groups["Time"].Value, CultureInfo.InvariantCulture);
 				if (time < 0)
 				{
 					// A negative time is an offset from the previous reset: with lastTime 10 and
@@ -81,7 +80,7 @@ public class AsiResetInstructionFile
 			}
 			else if (Instruction == "rstb")
 			{
-				time = double.Parse(AnInstruction.Groups["Time"].Value);
+				time = double.Parse(AnInstruction.Groups["Time"].Value, CultureInfo.InvariantCulture);
 				if (time < 0)
 				{
 					time = lastTime + (time * -1);
@@ -94,7 +93,7 @@ public class AsiResetInstructionFile
 			}
 			else if (Instruction == "rht")
 			{
-				time = double.Parse(AnInstruction.Groups["Time"].Value);
+				time = double.Parse(AnInstruction.Groups["Time"].Value, CultureInfo.InvariantCulture);
 				string Comment = AnInstruction.Groups["Comment"].Value;
 				if (time < 0)
 				{
@@ -106,7 +105,7 @@ public class AsiResetInstructionFile
 			}
 			else if (Instruction == "rxtb")
 			{
-				time = double.Parse(AnInstruction.Groups["Time"].Value);
+				time = double.Parse(AnInstruction.Groups["Time"].Value, CultureInfo.InvariantCulture);
 				string Comment = AnInstruction.Groups["Comment"].Value;
 				if (time < 0)
 				{
@@ -119,7 +118,7 @@ public class AsiResetInstructionFile
 			}
 			else if (Instruction == "nop")
 			{
-				time = double.Parse(AnInstruction.Groups["Time"].Value);
+				time = double.Parse(AnInstruction.Groups["Time"].Value, CultureInfo.InvariantCulture);
 				string Comment = AnInstruction.Groups["Comment"].Value;
 				if (time < 0)
 				{

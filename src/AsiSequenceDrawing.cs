@@ -18,8 +18,7 @@ public class AsiSequenceDrawing
 	private static bool mGlobalClearWidthWarning = false;
 	private static bool mGlobalClearPlusResetWidthWarning = false;
 	/// <summary>
-	/// Shared static brush; Draw replaces it with black when doReverse is set, and that change
-	/// persists for later drawings in the same process.
+	/// Shared static brush; Draw sets it to black when doReverse is set, else to white.
 	/// </summary>
 	private static SolidBrush textBrush = new System.Drawing.SolidBrush(System.Drawing.Color.White);
 	private Bitmap mBitmap;
@@ -31,8 +30,8 @@ public class AsiSequenceDrawing
 
     private void DrawRectangle(int row, int col, int width, int height, Color color)
     {
-	    SolidBrush brush = new SolidBrush(color);
-	    mGraphics.FillRectangle(brush,col,row,width,height);
+	    using(SolidBrush brush = new SolidBrush(color))
+		    mGraphics.FillRectangle(brush,col,row,width,height);
     }
 
     private void DrawLine(int x1,int y1,int x2,int y2)
@@ -63,10 +62,10 @@ public class AsiSequenceDrawing
 	    }
 	    DrawRectangle(row,col,width,height,Color.FromArgb(255,128,0));
 	    if(width!=0){
-		    System.Drawing.Font font = new System.Drawing.Font("Arial", 7);
 		    // The label shows absolute time, because start is window-relative and mOffset adds
 		    // back the window start.
-		    mGraphics.DrawString((start+mOffset).ToString(".00"), font,textBrush ,col, row+font.Height );
+		    using(System.Drawing.Font font = new System.Drawing.Font("Arial", 7))
+			    mGraphics.DrawString((start+mOffset).ToString(".00"), font,textBrush ,col, row+font.Height );
 	    }
     }
 
@@ -85,8 +84,8 @@ public class AsiSequenceDrawing
 		    width=1;
 	    }
 	    DrawRectangle(row,col,width,height,Color.FromArgb(255,255,128,0));
-	    System.Drawing.Font font = new System.Drawing.Font("Arial", 7);
-	    mGraphics.DrawString((start+mOffset).ToString(".00"), font,textBrush ,col, row+font.Height );
+	    using(System.Drawing.Font font = new System.Drawing.Font("Arial", 7))
+		    mGraphics.DrawString((start+mOffset).ToString(".00"), font,textBrush ,col, row+font.Height );
     }
 
     private void DrawGroupLoad(double start,double duration,int group,string description)
@@ -104,8 +103,8 @@ public class AsiSequenceDrawing
 		    width=1;
 	    }
 	    DrawRectangle(row,col,width,height,Color.FromArgb(255,Color.SeaGreen));
-	    System.Drawing.Font font = new System.Drawing.Font("Arial", 7);
-	    mGraphics.DrawString(description , font,textBrush ,col, row);
+	    using(System.Drawing.Font font = new System.Drawing.Font("Arial", 7))
+		    mGraphics.DrawString(description , font,textBrush ,col, row);
     }
 
     private void DrawFullLoad(double start,double duration,string description)
@@ -126,8 +125,8 @@ public class AsiSequenceDrawing
 			    width=1;
 		    }
 		    DrawRectangle(row,col,width,height,Color.FromArgb(255,Color.Lime));
-		    System.Drawing.Font font = new System.Drawing.Font("Arial", 7);
-		    mGraphics.DrawString(description , font,textBrush ,col, row);
+		    using(System.Drawing.Font font = new System.Drawing.Font("Arial", 7))
+			    mGraphics.DrawString(description , font,textBrush ,col, row);
 	    }
     }
 
@@ -164,8 +163,8 @@ public class AsiSequenceDrawing
 		    width=1;
 	    }
 	    DrawRectangle(row,col,width,height,Color.DarkGreen);
-	    System.Drawing.Font font = new System.Drawing.Font("Arial", 7);
-	    mGraphics.DrawString(description , font,textBrush ,col, row);
+	    using(System.Drawing.Font font = new System.Drawing.Font("Arial", 7))
+		    mGraphics.DrawString(description , font,textBrush ,col, row);
     }
 
     private void DrawGlobalReset(double start,double duration)
@@ -184,8 +183,8 @@ public class AsiSequenceDrawing
 		    width=1;
 	    }
 	    DrawRectangle(row,col,width,height,Color.FromArgb(255,128,0));
-	    System.Drawing.Font font = new System.Drawing.Font("Arial", 7);
-	    mGraphics.DrawString((start+mOffset).ToString(".00"), font,textBrush ,col, font.Height );
+	    using(System.Drawing.Font font = new System.Drawing.Font("Arial", 7))
+		    mGraphics.DrawString((start+mOffset).ToString(".00"), font,textBrush ,col, font.Height );
     }
 
     private void DrawGlobalClear(double start,double duration)
@@ -220,10 +219,10 @@ public class AsiSequenceDrawing
 		    width=1;
 	    }
 	    DrawRectangle(row,col,width,height,Color.FromArgb(255,128,0));
-	    System.Drawing.Font font = new System.Drawing.Font("Arial", 7);
 	    // The label is dropped two text lines down so it does not sit on top of a global reset
 	    // label at the same time.
-	    mGraphics.DrawString((start+mOffset).ToString(".00"), font,textBrush ,col, font.Height*2 );
+	    using(System.Drawing.Font font = new System.Drawing.Font("Arial", 7))
+		    mGraphics.DrawString((start+mOffset).ToString(".00"), font,textBrush ,col, font.Height*2 );
     }
 
 	public void Draw(	AsiInstructionCollection instructions,
@@ -241,14 +240,20 @@ public class AsiSequenceDrawing
 
 		// Find number of groups
 		mNumGroups = 1;
-		// The group count is the highest group number seen on group load or clear instructions,
-		// and is at least 1 even when there are none.
+		// The group count is the highest group number seen on any instruction with a group, and is
+		// at least 1 even when there are none.
 		int nG = 0;
 		foreach(AsiInstruction i in instructions) {
 			if(i is AsiGroupLoadMemoryInstruction) {
 				nG = (i as AsiGroupLoadMemoryInstruction).Group;
 			} else if(i is AsiGroupClearMemoryInstruction) {
 				nG = (i as AsiGroupClearMemoryInstruction).Group;
+			} else if(i is AsiGroupLoadWithEmbeddedClearMemoryInstruction) {
+				nG = (i as AsiGroupLoadWithEmbeddedClearMemoryInstruction).Group;
+			} else if(i is AsiGroupResetInstruction) {
+				nG = (i as AsiGroupResetInstruction).Group;
+			} else if(i is AsiFastClearResetInstruction) {
+				nG = (i as AsiFastClearResetInstruction).Group;
 			} else {
 				nG = 0;
 			}
@@ -267,9 +272,10 @@ public class AsiSequenceDrawing
 
 			if(doReverse) {
 				mGraphics.Clear(Color.White);
-				textBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
+				textBrush.Color = System.Drawing.Color.Black;
 			} else {
 				mGraphics.Clear(Color.Black);
+				textBrush.Color = System.Drawing.Color.White;
 			}
 
 			mOffset = start;
@@ -454,7 +460,7 @@ public class AsiSequenceDrawing
 			}
 
 			// Illuminations still lit after the last reset are drawn as one band to the window
-			// edge. time2 is the last lit entry's start.
+			// edge. time2 is the last lit entry's start, or the window start if that is earlier.
 			int r2=0,g2=0,b2=0;
 			double time2=-1;
 			foreach(DictionaryEntry j in auxEnableTimes) {
@@ -466,7 +472,10 @@ public class AsiSequenceDrawing
 					b2+=color.B;
 				}
 			}
-			if(time2>=0 && time2>=start && time2<=finish) {
+			if(time2>=0 && time2<=finish) {
+				if(time2<start) {
+					time2 = start;
+				}
 				r2 = (r2>255)?255:r2;
 				g2 = (g2>255)?255:g2;
 				b2 = (b2>255)?255:b2;
@@ -560,6 +569,9 @@ public class AsiSequenceDrawing
 				si++;
 			}
 			mBitmap.Save(filename,System.Drawing.Imaging.ImageFormat.Png);
+			yellowbrush.Dispose();
+			font.Dispose();
+			mGraphics.Dispose();
 		}
 	}
 }

@@ -36,6 +36,10 @@ public class DrawingTests
             Assert.True(Asid.Is(b, 450, 20, Color.Red));
             Assert.True(Asid.Is(b, 799, 20, Color.Red));
         }
+        // Lit before the window and never turned off: the band fills the whole window.
+        using (Bitmap b = Draw("illumdraw RED 255 0 0\nillumaux RED 0\n", "smsk 1\nrst 1000\n", "", out text,
+            "-s:8000", "-e:16000", "-res:0.1", "x.inp"))
+            Assert.True(Asid.Is(b, 1, 20, Color.Red));
     }
 
     [Fact]
@@ -61,5 +65,18 @@ public class DrawingTests
         }
         using (Bitmap b = Draw("", "rstb 8000,1\n", "", out text, "-res:0.01", "x.inp"))
             Assert.True(Asid.Is(b, 80, 3, Color.Black));
+    }
+
+    [Fact]
+    public void GroupResetsAndLoadsWithClearAddRows()
+    {
+        string text;
+        using (Bitmap b = Draw("def RESET_SEQUENCE_TIME 1000\ndef GROUP_LOAD_TIME 1000\ndef FC_RESET_SEQUENCE_TIME 1000\n",
+            "rstb 1000,3\nrxtb 9000,5\n", "ldbc 5000,0,4\n", out text, "-res:0.01", "x.inp"))
+        {
+            Assert.True(Asid.Is(b, 18, 55, Color.FromArgb(255, 128, 0)));
+            Assert.True(Asid.Is(b, 58, 95, Color.DarkGreen));
+            Assert.True(Asid.Is(b, 98, 105, Color.FromArgb(255, 128, 0)));
+        }
     }
 }

@@ -1,5 +1,7 @@
 using System.Drawing;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 /// <summary>The parsing and ordering rules that the jobs rest on.</summary>
@@ -32,8 +34,10 @@ public class RuleTests
     [Fact]
     public void CommentsAreStripped()
     {
-        AsiInputFile f = Input(".def AA 1\ndef BB 2 ; def CC 3\n  // def DD 4\n");
+        AsiInputFile f = Input(".def AA 1\ndef BB 2 ; def CC 3\n  // def DD 4\n//\ndef EE 5\n.\ndef FF 6\n");
         Assert.False(f.Parameters.ContainsKey("AA"));
+        Assert.Equal(5, f.Parameters["EE"]);
+        Assert.Equal(6, f.Parameters["FF"]);
         Assert.Equal(2, f.Parameters["BB"]);
         Assert.False(f.Parameters.ContainsKey("CC"));
         Assert.False(f.Parameters.ContainsKey("DD"));
@@ -63,6 +67,25 @@ public class RuleTests
         Assert.Equal(350, f.Subsequences[1].EndTime);
         Assert.Equal(500, f.Subsequences[2].EndTime);
         Assert.Equal(10100, f.Subsequences[3].EndTime);
+    }
+
+    [Fact]
+    public void DotDecimalsUnderACommaCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(1.5, Input("def AA 1.5\n").Parameters["AA"]);
+            var mem = new AsiMemoryInstructionFile(Write("clr 2.5\n"));
+            mem.Parse();
+            Assert.Equal(2.5, mem.AsiMemoryInstructions[0].AbsoluteTime);
+            Assert.Equal(3.5, new AsiResetInstructionFile(Write("rst 3.5\n")).AsiResetInstructions[0].AbsoluteTime);
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 
     [Fact]
