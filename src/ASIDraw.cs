@@ -38,7 +38,7 @@ class ASIDraw
         double         start           = -1;
         double         end             = -1;
         bool           timesSpecified  = false;
-        double         control         = 4.0;   // pixels per us
+        double         resolution      = 4.0;   // pixels per us
         bool           reverseBW       = false;
         Regex          regEx           = new Regex(@"[+-]?([0-9]+\.[0-9]*|\.[0-9]+|[0-9]+)");
 
@@ -99,7 +99,7 @@ class ASIDraw
             {
                 // A non-positive value is replaced with 4 after parsing, but non-numeric text
                 // throws here.
-                control = Double.Parse( args[i].Substring( "-res:".Length ));
+                resolution = Double.Parse( args[i].Substring( "-res:".Length ));
             }
             else if (args[i].Length >= "-memrst:".Length && args[i].Substring(0, "-memrst:".Length) == "-memrst:")
             {
@@ -117,10 +117,10 @@ class ASIDraw
         }
 
         // A zero or negative resolution would give a drawing with no width or a reversed one.
-        if( control <= 0 )
+        if( resolution <= 0 )
         {
             Console.WriteLine( "WARNING: Resolution must be > 0 px/us. Defaulting to 4 px/us." );
-            control = 4.0;
+            resolution = 4.0;
         }
         if( timesSpecified )
         {
@@ -273,7 +273,7 @@ class ASIDraw
         String outputFilename = inputFilename.Substring( 0, inputFilename.LastIndexOf( '.' )) + ".asid";
         // A missing RESET_SEQUENCE_TIME is passed on as 0.
         double resetSequenceTime = inputFile.Parameters.ContainsKey("RESET_SEQUENCE_TIME") ? inputFile.Parameters["RESET_SEQUENCE_TIME"] : 0;
-        new AsiSequenceDrawing().Draw( asiInstructions, inputFile, resetSequenceTime, outputFilename, start, end, control, reverseBW);
+        new AsiSequenceDrawing().Draw( asiInstructions, inputFile, resetSequenceTime, outputFilename, start, end, resolution, reverseBW);
         return( 0 );
     }
 }

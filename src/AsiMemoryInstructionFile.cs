@@ -70,7 +70,7 @@ public class AsiMemoryInstructionFile
         timeTop = 0;
 
         // Always null here, so every instruction is built with no aux instruction collection.
-        AuxInstructionCollection plcInstructions = null;
+        AuxInstructionCollection auxInstructions = null;
 
         for (int i = 0; i < numLoads; i++)
         {
@@ -87,7 +87,7 @@ public class AsiMemoryInstructionFile
                     time = timeTop+(time*(-1));
                 }
 
-		        mMemoryInstructions.Add(new AsiGlobalClearMemoryInstruction(time, "", plcInstructions));
+		        mMemoryInstructions.Add(new AsiGlobalClearMemoryInstruction(time, "", auxInstructions));
                 
                 // Every instruction updates timeTop, so relative times chain from the previous
                 // instruction of any type.
@@ -106,7 +106,7 @@ public class AsiMemoryInstructionFile
                 bitPlane = Int32.Parse(loadMatch.Groups["Bitplane"].Value);
 
 		        mMemoryInstructions.Add
-                    (new AsiGroupLoadMemoryInstruction(time, bitPlane, group, "", plcInstructions));
+                    (new AsiGroupLoadMemoryInstruction(time, bitPlane, group, "", auxInstructions));
 
                 timeTop = time;
             }
@@ -121,7 +121,7 @@ public class AsiMemoryInstructionFile
              
                 bitPlane = Int32.Parse(loadMatch.Groups["Bitplane"].Value);
 
-		        mMemoryInstructions.Add(new AsiFullLoadMemoryInstruction(time, bitPlane, "", plcInstructions));
+		        mMemoryInstructions.Add(new AsiFullLoadMemoryInstruction(time, bitPlane, "", auxInstructions));
 
                 timeTop = time;
             }
@@ -138,7 +138,7 @@ public class AsiMemoryInstructionFile
                 bitPlane = Int32.Parse(loadMatch.Groups["Bitplane"].Value);
 
 		        mMemoryInstructions.Add
-                    (new AsiGroupLoadWithEmbeddedClearMemoryInstruction(time, bitPlane, group, "", plcInstructions));
+                    (new AsiGroupLoadWithEmbeddedClearMemoryInstruction(time, bitPlane, group, "", auxInstructions));
 
                 timeTop = time;
             }
@@ -153,7 +153,7 @@ public class AsiMemoryInstructionFile
 
                 group = Int32.Parse(loadMatch.Groups["Group"].Value);
 
-		        mMemoryInstructions.Add(new AsiGroupClearMemoryInstruction(time, group, "", plcInstructions));
+		        mMemoryInstructions.Add(new AsiGroupClearMemoryInstruction(time, group, "", auxInstructions));
 
                 timeTop = time;
             }

@@ -354,12 +354,12 @@ public class AsiSequenceDrawing
 				}
 			}
 
-			ArrayList AuxPoints = inputFile.LampPoints;
-			for(int i=0;i<AuxPoints.Count-1;i++) {
-				double time = ((LampWaveformPoint)AuxPoints[i]).Time;
-				double amp = ((LampWaveformPoint)AuxPoints[i]).Amplitude;
-				double nextamp = ((LampWaveformPoint)AuxPoints[i+1]).Amplitude;
-				double duration = ((LampWaveformPoint)AuxPoints[i+1]).Time - ((LampWaveformPoint)AuxPoints[i]).Time;
+			ArrayList lampPoints = inputFile.LampPoints;
+			for(int i=0;i<lampPoints.Count-1;i++) {
+				double time = ((LampWaveformPoint)lampPoints[i]).Time;
+				double amp = ((LampWaveformPoint)lampPoints[i]).Amplitude;
+				double nextamp = ((LampWaveformPoint)lampPoints[i+1]).Amplitude;
+				double duration = ((LampWaveformPoint)lampPoints[i+1]).Time - ((LampWaveformPoint)lampPoints[i]).Time;
 				int col = (int)((mBitmap.Width/mFramePeriod)*(time-mOffset));
 				int width = (int)((mBitmap.Width/mFramePeriod)*(duration));
 				int height = mBitmap.Height;
@@ -553,23 +553,23 @@ public class AsiSequenceDrawing
 
 			}
 			int si = 0;
-			SolidBrush yellowbrush;
+			SolidBrush labelBrush;
 			if(doReverse){
-				yellowbrush = new SolidBrush(Color.DarkRed);
+				labelBrush = new SolidBrush(Color.DarkRed);
 			}else{
-				yellowbrush = new SolidBrush(Color.Red);
+				labelBrush = new SolidBrush(Color.Red);
 			}
 			// Subsequence labels are numbered by position and drawn along the bottom text strip.
 			foreach(AsiInputSubsequence f in inputFile.Subsequences) {
 				int col = (int)((mBitmap.Width/mFramePeriod)*(f.BeginTime-mOffset));
 				mGraphics.DrawString("[" + si + "] " + f.BitPattern , font,
-					yellowbrush ,
+					labelBrush ,
 					col,
 					mBitmap.Height-1-font.Height );
 				si++;
 			}
 			mBitmap.Save(filename,System.Drawing.Imaging.ImageFormat.Png);
-			yellowbrush.Dispose();
+			labelBrush.Dispose();
 			font.Dispose();
 			mGraphics.Dispose();
 		}
