@@ -103,8 +103,6 @@ public class AsiInputFile
         Regex includeRegex = new Regex(strIncludePath, RegexOptions.Multiline);
         MatchCollection includes = includeRegex.Matches(mAsiInputText);
 
-        StringBuilder sb = new StringBuilder();
-
         // The match list is rebuilt after every splice because the text shifts and included files
         // may hold their own #include lines; an include that includes itself never ends this loop.
         while (includes.Count > 0)
@@ -146,7 +144,6 @@ public class AsiInputFile
             }
             
             includes = includeRegex.Matches(mAsiInputText);
-            sb.Remove(0, sb.Length);
         }       
     }
   

@@ -48,7 +48,7 @@ public class AsiSequenceDrawing
 	    int width = (int)((mBitmap.Width/mFramePeriod)*(duration));
 	    // mHeight/mNumGroups is integer division, so each group is 25 pixels tall and group 1 sits
 	    // at row 0.
-	    int row = (int)((mHeight/mNumGroups)*(group-1));
+	    int row = (mHeight/mNumGroups)*(group-1);
 	    int height = mHeight/mNumGroups;
 	    // A reset narrower than a pixel is widened to one; a zero duration stays zero pixels wide
 	    // and gets no label.
@@ -73,7 +73,7 @@ public class AsiSequenceDrawing
     {
 	    int col = (int)((mBitmap.Width/mFramePeriod)*(start));
 	    int width = (int)((mBitmap.Width/mFramePeriod)*(duration));
-	    int row = (int)((mHeight/mNumGroups)*(group-1));
+	    int row = (mHeight/mNumGroups)*(group-1);
 	    int height = mHeight/mNumGroups;
 	    if(width<1){
 		    if(mFastClearWidthWarning==false){
@@ -92,7 +92,7 @@ public class AsiSequenceDrawing
     {
 	    int col = (int)((mBitmap.Width/mFramePeriod)*(start));
 	    int width = (int)((mBitmap.Width/mFramePeriod)*(duration));
-	    int row = (int)((mHeight/mNumGroups)*(group-1));
+	    int row = (mHeight/mNumGroups)*(group-1);
 	    int height = mHeight/mNumGroups;
 	    if(width<1){
 		    if(mGroupLoadWidthWarning==false){
@@ -114,7 +114,7 @@ public class AsiSequenceDrawing
 	    for(int i=1;i<=mNumGroups;i++){
 		    int width = (int)((mBitmap.Width/mFramePeriod)*(duration));
 		    int col = (int)((mBitmap.Width/mFramePeriod)*(start) + (i-1)*width);
-		    int row = (int)((mHeight/mNumGroups)*(i-1));
+		    int row = (mHeight/mNumGroups)*(i-1);
 		    int height = mHeight/mNumGroups;
 		    if(width<1){
 			    if(mGroupLoadWidthWarning==false){
@@ -134,7 +134,7 @@ public class AsiSequenceDrawing
     {
 	    int col = (int)((mBitmap.Width/mFramePeriod)*(start));
 	    int width = (int)((mBitmap.Width/mFramePeriod)*(duration));
-	    int row = (int)((mHeight/mNumGroups)*(group-1));
+	    int row = (mHeight/mNumGroups)*(group-1);
 	    int height = mHeight/mNumGroups;
 	    if(width<1){
 		    if(mGroupClearWidthWarning==false){
@@ -152,7 +152,7 @@ public class AsiSequenceDrawing
     {
 	    int col = (int)((mBitmap.Width/mFramePeriod)*(start));
 	    int width = (int)((mBitmap.Width/mFramePeriod)*(duration));
-	    int row = (int)((mHeight/mNumGroups)*(group-1));
+	    int row = (mHeight/mNumGroups)*(group-1);
 	    int height = mHeight/mNumGroups;
 	    if(width<1){
 		    if(mGroupLoadWithClearWidthWarning==false){
@@ -311,7 +311,6 @@ public class AsiSequenceDrawing
 			ParameterDictionary auxEnableTimes = new ParameterDictionary();
 			BitmapDictionary auxEnableColors = new BitmapDictionary();
 			BitmapDictionary auxEnableBits = new BitmapDictionary();
-			BitmapDictionary auxEnableLIMS = new BitmapDictionary();
 			// The loop walks the smaller of the two tables and keeps only names present in both,
 			// so each illumination has both a colour and an aux bit. A time of -1 means off.
 			if(inputFile.IllumAuxs.Count <= inputFile.IllumRgbs.Count) {
@@ -320,7 +319,6 @@ public class AsiSequenceDrawing
 						auxEnableTimes.Add((string)i.Key,-1);
 						auxEnableColors.Add((string)i.Key,inputFile.IllumRgbs[(string)i.Key]);
 						auxEnableBits.Add((string)i.Key,inputFile.IllumAuxs[(string)i.Key]);
-						auxEnableLIMS.Add((string)i.Key,-1);
 					}
 				}
 			} else {
@@ -329,7 +327,6 @@ public class AsiSequenceDrawing
 						auxEnableTimes.Add((string)i.Key,-1);
 						auxEnableColors.Add((string)i.Key,inputFile.IllumRgbs[(string)i.Key]);
 						auxEnableBits.Add((string)i.Key,inputFile.IllumAuxs[(string)i.Key]);
-						auxEnableLIMS.Add((string)i.Key,-1);
 					}
 				}
 			}
@@ -362,7 +359,6 @@ public class AsiSequenceDrawing
 				double duration = ((LampWaveformPoint)lampPoints[i+1]).Time - ((LampWaveformPoint)lampPoints[i]).Time;
 				int col = (int)((mBitmap.Width/mFramePeriod)*(time-mOffset));
 				int width = (int)((mBitmap.Width/mFramePeriod)*(duration));
-				int height = mBitmap.Height;
 
 				// Amplitude 0 lands on the bottom edge and amplitude 2 on the top.
 				DrawLine(col,(int)(mBitmap.Height-(mBitmap.Height/2.0)*(amp))
@@ -378,13 +374,13 @@ public class AsiSequenceDrawing
 						// When an illumination turns off, every lit colour is summed into one
 						// period that ends at this reset. All lit times then restart here, so
 						// overlapping colours are drawn as one blended band.
-						if(enableStatus==0 && (double)auxEnableTimes[(string)k.Key]>=0) {
+						if(enableStatus==0 && auxEnableTimes[(string)k.Key]>=0) {
 							int r=0,g=0,b=0;
 							double time=-1;
 							foreach(DictionaryEntry j in auxEnableColors) {
-								if((double)auxEnableTimes[(string)j.Key]<=rstIns.AbsoluteTime && (double)auxEnableTimes[(string)j.Key]>=0) {
-									time = (double)auxEnableTimes[(string)j.Key];
-									Color color = Color.FromArgb((int)auxEnableColors[(string)j.Key]);
+								if(auxEnableTimes[(string)j.Key]<=rstIns.AbsoluteTime && auxEnableTimes[(string)j.Key]>=0) {
+									time = auxEnableTimes[(string)j.Key];
+									Color color = Color.FromArgb(auxEnableColors[(string)j.Key]);
 									r+=color.R;
 									g+=color.G;
 									b+=color.B;
@@ -413,17 +409,16 @@ public class AsiSequenceDrawing
 									int width = (int)((mBitmap.Width/mFramePeriod)*(t2-time));
 									int row = 0;
 									int height = mBitmap.Height;
-									Color tempColor = Color.FromArgb(r,g,b);
-									DrawRectangle(row,col,width,height,tempColor);
+									DrawRectangle(row,col,width,height,Color.FromArgb(r,g,b));
 								}
 							}
-						} else if(enableStatus==1 && (double)auxEnableTimes[(string)k.Key]<0) {
+						} else if(enableStatus==1 && auxEnableTimes[(string)k.Key]<0) {
 							int r=0,g=0,b=0;
 							double time=-1;
 							foreach(DictionaryEntry j in auxEnableColors) {
-								if((double)auxEnableTimes[(string)j.Key]<=rstIns.AbsoluteTime && (double)auxEnableTimes[(string)j.Key]>=0) {
-									time = (double)auxEnableTimes[(string)j.Key];
-									Color color = Color.FromArgb((int)auxEnableColors[(string)j.Key]);
+								if(auxEnableTimes[(string)j.Key]<=rstIns.AbsoluteTime && auxEnableTimes[(string)j.Key]>=0) {
+									time = auxEnableTimes[(string)j.Key];
+									Color color = Color.FromArgb(auxEnableColors[(string)j.Key]);
 									r+=color.R;
 									g+=color.G;
 									b+=color.B;
@@ -450,8 +445,7 @@ public class AsiSequenceDrawing
 									int width = (int)((mBitmap.Width/mFramePeriod)*(t2-time));
 									int row = 0;
 									int height = mBitmap.Height;
-									Color tempColor = Color.FromArgb(r,g,b);
-									DrawRectangle(row,col,width,height,tempColor);
+									DrawRectangle(row,col,width,height,Color.FromArgb(r,g,b));
 								}
 							}
 						}
@@ -466,7 +460,7 @@ public class AsiSequenceDrawing
 			foreach(DictionaryEntry j in auxEnableTimes) {
 				if((double)j.Value>=0) {
 					time2 = auxEnableTimes[(string)j.Key];
-					Color color = Color.FromArgb((int)auxEnableColors[(string)j.Key]);
+					Color color = Color.FromArgb(auxEnableColors[(string)j.Key]);
 					r2+=color.R;
 					g2+=color.G;
 					b2+=color.B;

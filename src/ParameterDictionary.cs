@@ -21,10 +21,8 @@ public class ParameterDictionary : DictionaryBase
   public override string ToString()
     {
     System.Text.StringBuilder Out = new System.Text.StringBuilder();
-    DictionaryEntry d;
     // Entry order follows the underlying hashtable, not insertion order.
-    foreach (System.Collections.DictionaryEntry d_loopVariable in this) {
-        d = d_loopVariable;
+    foreach (DictionaryEntry d in this) {
       Out.Append(d.Key.ToString() + " : " + d.Value.ToString() + "\n");
       }
     return Out.ToString();
