@@ -79,7 +79,6 @@ class ASIDraw
             {
                 timesSpecified = true;
 
-                // ...with extra info.
                 String s = args[i].Substring( "-e:".Length );
                 // Unlike "-s:", the end time is pulled out as the first number in the text, so
                 // "-e:100us" gives 100.
